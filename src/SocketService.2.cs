@@ -1,0 +1,11 @@
+namespace SYTAREX.Services
+{
+    public abstract partial class SocketService
+    {
+        #region /*--Event Dependent Delegates*/
+        //-------------------------------------
+        public delegate void DataReceivedCallback();
+        public delegate void DataSentCallback();
+        #endregion
+    }
+}
