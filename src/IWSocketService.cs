@@ -149,6 +149,7 @@ namespace SYTAREX.Services
         {
             _IWGetVariblesReceivedHandler = IWGetVariblesReceivedHandler;
             string msg = string.Format("{{get {0}}}", string.Join(",", Variables));
+            _RecieveMode = RecieveModes.ASync;
             Send(null, msg);
             Wait();
             Receive(IWProcessResponse);
@@ -157,9 +158,9 @@ namespace SYTAREX.Services
         public void IWGetVariablesASync(params string[] Variables)
         {
             string msg = string.Format("{{get {0}}}", string.Join(",", Variables));
+            _RecieveMode = RecieveModes.ASync;
             Send(null, msg);
             Wait();
-            _RecieveMode = RecieveModes.ASync;
             Receive(IWProcessResponse);
         }
 
@@ -185,7 +186,8 @@ namespace SYTAREX.Services
             _RecieveMode = RecieveModes.Sync;
             _recVariables = null;
             Send(null, msg);
-            Send(null, msg);
+            Wait();
+            IWReceive();
 
             while (_recVariables == null)
             {
@@ -245,9 +247,9 @@ namespace SYTAREX.Services
         public void IWGetTableASync(string ExposedName)
         {
             string msg = string.Format("{{get {0}}}", ExposedName);
+            _RecieveMode = RecieveModes.ASync;
             Send(null, msg);
             Wait();
-            _RecieveMode = RecieveModes.ASync;
             Receive(IWProcessResponse);
         }
 

@@ -273,6 +273,7 @@ namespace SYTAREX.Services
             _IWGetVariblesReceivedHandler = IWGetVariblesReceivedHandler;
             
             string request = string.Format("{{get {0}}}", string.Join(",", Variables));
+            _RecieveMode = RecieveModes.ASync;
             
             Send(request);
         }
@@ -280,6 +281,7 @@ namespace SYTAREX.Services
         public void IWGetVariablesASync(params string[] Variables)
         {
             string request = string.Format("{{get {0}}}", string.Join(",", Variables));
+            _RecieveMode = RecieveModes.ASync;
             
             Send(request);
         }

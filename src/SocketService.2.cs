@@ -1,4 +1,4 @@
-namespace SYTAREX.Services
+namespace SYTAREX
 {
     public abstract partial class SocketService
     {

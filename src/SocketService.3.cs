@@ -5,7 +5,7 @@ using System.Text;
 using System.Threading;
 using System.Diagnostics;
 
-namespace SYTAREX.Services
+namespace SYTAREX
 {
     /// <summary>
     /// A socket-base TCP/IP service, either client or server.
@@ -297,14 +297,14 @@ namespace SYTAREX.Services
         #endregion
         #region /*--void BeginListening(Socket listener)*/
         //--------------------------------------
-        private void BeginListening(Socket listener)
+        protected void BeginListening(Socket listener)
         {
             listener.Listen(100);
         }
         #endregion
         #region /*--void BeginAccept(Socket listener)*/
         //--------------------------------------
-        private void BeginAccept(Socket listener)
+        protected void BeginAccept(Socket listener)
         {
             listener.BeginAccept(new AsyncCallback(AcceptCallback), listener);
         }
@@ -320,7 +320,7 @@ namespace SYTAREX.Services
         #endregion
         #region /*--void BeginConnect(Socket socket)*/
         //--------------------------------------
-        private void BeginConnect(Socket socket)
+        protected void BeginConnect(Socket socket)
         {
             socket.BeginConnect(new IPEndPoint(IPAddress.Parse(this._IP), this._Port), new AsyncCallback(this.ConnectCallback), socket);
         }

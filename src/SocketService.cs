@@ -126,8 +126,6 @@ namespace SYTAREX.Services
         {
             _strLastSend = data;
             _sentCallback = callback;
-            _currentData.Clear();
-            _currentData.Append( data );
             SendData();
         }
 
@@ -142,7 +140,7 @@ namespace SYTAREX.Services
                 _waitHandle.Reset();
 
                 SocketPacket theSocPkt = new SocketPacket();
-                theSocPkt.Buffer = Encoding.ASCII.GetBytes(_currentData.ToString());
+                theSocPkt.Buffer = Encoding.ASCII.GetBytes(_strLastSend);
 
                 _socket.BeginSend(theSocPkt.Buffer, 0, theSocPkt.Buffer.Length, SocketFlags.None, new AsyncCallback(OnSendCallback), theSocPkt);
             }
