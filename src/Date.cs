@@ -217,9 +217,9 @@ public struct Date
         Date Result = (Date)this._value;
         while (I != WeekDays)
         {
+            Result = Result.AddDays(increment);
             if ((Result.DayOfWeek != System.DayOfWeek.Saturday) && ((int)Result.DayOfWeek != 0))
                 I += increment;
-            Result = Result.AddDays(increment);
         }
         return Result;
     }

@@ -264,9 +264,10 @@ namespace SYTAREX.Services
                     basekeyname + SubKey + "\\";
             }
 
+            // Mono's registry takes a trailing backslash as part of the key's name.
             key =
                 key.OpenSubKey(
-                    basekeyname
+                    basekeyname.TrimEnd('\\')
                     );
 
             return
@@ -440,12 +441,11 @@ namespace SYTAREX.Services
 
             try
             {
-                Registry.GetValue(
-                    basekeyname,
-                    Name,
-                    "");
                 return
-                    true;
+                    Registry.GetValue(
+                        basekeyname,
+                        Name,
+                        null) != null;
             }
             catch
             {

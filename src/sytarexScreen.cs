@@ -86,6 +86,7 @@ namespace SYTAREX.Services
 
         public static void MoveToDebugScreen(Form form)
         {
+            CenterFormOnScreen(form, SecondaryScreen);
         }
 
         public static void CenterFormOnScreen(Form form, Screen screen)

@@ -96,6 +96,9 @@ namespace SYTAREX.Services
             // The body is always decoded as UTF-8, whatever charset the server declares.
             System.IO.StreamReader sr = new System.IO.StreamReader(resp.GetResponseStream(), System.Text.Encoding.UTF8);
             string Html = sr.ReadToEnd();
+            // Closing the response frees its connection; without it, requests to one host wait
+            // for a free connection once the connection limit is reached.
+            resp.Close();
             return Html;
         }
 
@@ -193,7 +196,7 @@ namespace SYTAREX.Services
                     TagName = matchCollection[i].Groups["Tag"].Value;
                 else
                     TagName = "!";
-                string T = GetTagByName(TagName, Source.Substring(matchCollection[i].Groups["Tag"].Index - 1));
+                string T = GetTagByName(TagName, Source.Substring(matchCollection[i].Index));
                 ar.Add(T);
             }
             return (string[])ar.ToArray(typeof(String));

@@ -58,7 +58,24 @@ namespace SYTAREX.Services.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to `~@#$&lt;&gt;\&quot;.
+        ///   Looks up a localized string similar to &amp;quot; &quot;
+        ///&amp;#39; &apos;
+        ///&amp;apos; &apos;
+        ///&amp;lt; &lt;
+        ///&amp;gt; &gt;
+        ///&amp;copy; (c)
+        ///(?-i)[ÀÁÂÃÄÅ] A
+        ///(?-i)[ÈÉÊË] E
+        ///(?-i)[ÌÍÎÏ] I
+        ///(?-i)[ÒÓÔÕÖØ] O
+        ///(?-i)[ÙÚÛÜ] U
+        ///(?-i)Ç C
+        ///(?-i)Ñ N
+        ///[àáâãäå] a
+        ///[èéêë] e
+        ///[ìíîï] i
+        ///[òóôõöø] o
+        ///[rest of string was truncated]&quot;;.
         /// </summary>
         internal static string SpecialChars {
             get {
