@@ -7,10 +7,6 @@ namespace SYTAREX
     /// </summary>
     public class ClientService : SocketService
     {
-        public ClientService()
-        {
-        }
-
         public ClientService(string IP, int port)
             : base(IP, port)
         {

@@ -21,8 +21,8 @@ namespace SYTAREX.Services
             BCC = 3
         }
 
-        public string Subject;
-        public string Body;
+        private string _subject;
+        private string _body;
         public RecipientCollection Recipients = new RecipientCollection();
         /// <summary>
         /// Paths of the files to attach.
@@ -31,8 +31,8 @@ namespace SYTAREX.Services
 
         public MapiMailMessage(string subject, string body)
         {
-            Subject = subject;
-            Body = body;
+            _subject = subject;
+            _body = body;
         }
 
         /// <summary>
@@ -43,8 +43,8 @@ namespace SYTAREX.Services
             MAPIHelperInterop.MapiMessage message = new MAPIHelperInterop.MapiMessage();
             using (RecipientCollection.InteropRecipientCollection interopRecipients = Recipients.GetInteropRepresentation())
             {
-                message.Subject = Subject;
-                message.NoteText = Body;
+                message.Subject = _subject;
+                message.NoteText = _body;
                 message.Recipients = interopRecipients.Handle;
                 message.RecipientCount = Recipients.Count;
 

@@ -10,10 +10,6 @@ namespace SYTAREX
     {
         private Socket _Listener;
 
-        public ServerService()
-        {
-        }
-
         public ServerService(string IP, int port)
             : base(IP, port)
         {
