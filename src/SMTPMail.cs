@@ -246,11 +246,9 @@ namespace SYTAREX.Services
         }
         public bool Send(string[] MailTo)
         {
-            MailMessage Message = this.InitMailMessage();
-
             foreach (String ertxt2 in MailTo)
             {
-                Message.To.Clear();
+                MailMessage Message = this.InitMailMessage();
                 Message.To.Add(ertxt2);
                 this.Send(Message);
             }
@@ -299,11 +297,9 @@ namespace SYTAREX.Services
         }
         public bool Send(DataTable Table)
         {
-            MailMessage m = this.InitMailMessage();
-
             foreach (DataRow r in Table.Rows)
             {
-                m.To.Clear();
+                MailMessage m = this.InitMailMessage();
                 m.To.Add(r[0].ToString());
 
                 this.Send(m);

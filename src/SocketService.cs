@@ -50,7 +50,7 @@ namespace SYTAREX.Services
                     {
                         if (objTarget != null && objTarget.InvokeRequired)
                         {
-                            objTarget.Invoke(Event, new object[] { this, Args });
+                            objTarget.Invoke(tempDelegate, new object[] { this, Args });
                         }
                         else
                         {

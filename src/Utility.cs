@@ -52,7 +52,7 @@ namespace SYTAREX.Services
 
         public static string ApplicationPath
         {
-            get { return Application.ExecutablePath.Substring(0, Application.ExecutablePath.LastIndexOf(@"\") + 1); }
+            get { return Application.ExecutablePath.Substring(0, Application.ExecutablePath.LastIndexOf(Path.DirectorySeparatorChar) + 1); }
         }
 
         public static string AppDataFolder

@@ -190,10 +190,12 @@ namespace SYTAREX.Services
             for (int i = 0; i < matchCollection.Count; i++)
             {
                 string TagName;
-                // An opening '!' marks a comment or doctype, which is then looked up with the
-                // comment pattern.
+                // An opening '!' marks a doctype, looked up with the doctype pattern, or a
+                // comment, looked up with the comment pattern.
                 if (matchCollection[i].Groups["Comment"].Value == "")
                     TagName = matchCollection[i].Groups["Tag"].Value;
+                else if (string.Compare(matchCollection[i].Groups["Tag"].Value, "doctype", true) == 0)
+                    TagName = "!doctype";
                 else
                     TagName = "!";
                 string T = GetTagByName(TagName, Source.Substring(matchCollection[i].Index));

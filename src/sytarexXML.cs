@@ -442,7 +442,7 @@ namespace SYTAREX.Services
         /// <returns>First XmlElement found</returns>
         public static XmlElement FindNode(XmlNode Parent, string Name)
         {
-            foreach (XmlElement E in Parent.ChildNodes)
+            foreach (XmlElement E in Parent.ChildNodes.OfType<XmlElement>())
             {
                 if (string.Compare(Name, E.Name, true) == 0) return E;
             }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using SYTAREX;
@@ -306,6 +307,59 @@ public class ThreadSafeClassTests
         raiser.Raise();
 
         Assert.Equal(new object[] { raiser, raiser }, senders);
+    }
+
+    /// <summary>
+    /// A form running its message loop on its own thread, recording the handlers that ran.
+    /// </summary>
+    internal class SubscriberForm : Form
+    {
+        public readonly List<string> Calls = new List<string>();
+        Thread _thread;
+
+        public void OnChanged(object sender, EventArgs e)
+        {
+            Calls.Add(Thread.CurrentThread == _thread ? "form on its thread" : "form elsewhere");
+        }
+
+        public void OnSimple(object sender)
+        {
+            OnChanged(sender, EventArgs.Empty);
+        }
+
+        public static SubscriberForm Start()
+        {
+            SubscriberForm form = new SubscriberForm();
+            ManualResetEvent shown = new ManualResetEvent(false);
+            form.Shown += delegate { shown.Set(); };
+            form._thread = new Thread(() => Application.Run(form));
+            form._thread.SetApartmentState(ApartmentState.STA);
+            form._thread.Start();
+            Assert.True(shown.WaitOne(10000));
+            return form;
+        }
+
+        public void Stop()
+        {
+            Invoke((MethodInvoker)Close);
+            _thread.Join();
+        }
+    }
+
+    [Fact]
+    public void FormSubscriberRunsOnItsThreadAndEveryOtherSubscriberOnce()
+    {
+        SubscriberForm form = SubscriberForm.Start();
+        Raiser raiser = new Raiser();
+        raiser.Changed += form.OnChanged;
+        raiser.Changed += delegate { form.Calls.Add("plain"); };
+        raiser.Simple += form.OnSimple;
+        raiser.Simple += delegate { form.Calls.Add("plain"); };
+
+        raiser.Raise();
+        form.Stop();
+
+        Assert.Equal(new[] { "form on its thread", "plain", "form on its thread", "plain" }, form.Calls);
     }
 }
 

@@ -180,6 +180,30 @@ public class IWSocketService2Tests
 
 public class IWMessageTests
 {
+    class Raiser : SocketService
+    {
+        public event System.EventHandler Changed;
+
+        public void Raise()
+        {
+            SafeRaiseEvent(Changed, System.EventArgs.Empty);
+        }
+    }
+
+    [Fact]
+    public void SafeRaiseEventRunsAFormSubscriberOnItsThreadAndEveryOtherOnce()
+    {
+        ThreadSafeClassTests.SubscriberForm form = ThreadSafeClassTests.SubscriberForm.Start();
+        Raiser raiser = new Raiser();
+        raiser.Changed += form.OnChanged;
+        raiser.Changed += delegate { form.Calls.Add("plain"); };
+
+        raiser.Raise();
+        form.Stop();
+
+        Assert.Equal(new[] { "form on its thread", "plain" }, form.Calls);
+    }
+
     static readonly List<IWVariable> Variables = new List<IWVariable> { new IWVariable("a", "1"), new IWVariable("b", "2") };
 
     [Fact]

@@ -22,11 +22,18 @@ public class SmtpServerFixture : IDisposable
     }
 
     /// <summary>
-    /// The messages received since the last call, oldest first.
+    /// The messages received since the last call, oldest first, once at least count have come
+    /// (or after 10 s).
     /// </summary>
-    public string[] TakeMessages()
+    public string[] TakeMessages(int count)
     {
-        string[] files = Directory.GetFiles(Path.Combine(MailDir, "new")).OrderBy(File.GetLastWriteTimeUtc).ToArray();
+        string[] files = Directory.GetFiles(Path.Combine(MailDir, "new"));
+        for (int wait = 0; files.Length < count && wait < 100; wait++)
+        {
+            System.Threading.Thread.Sleep(100);
+            files = Directory.GetFiles(Path.Combine(MailDir, "new"));
+        }
+        files = files.OrderBy(File.GetLastWriteTimeUtc).ToArray();
         string[] messages = files.Select(File.ReadAllText).ToArray();
         foreach (string file in files)
             File.Delete(file);
@@ -47,7 +54,7 @@ public class SMTPMailTests : IClassFixture<SmtpServerFixture>
     public SMTPMailTests(SmtpServerFixture server)
     {
         _server = server;
-        _server.TakeMessages();
+        _server.TakeMessages(0);
     }
 
     SMTPMail Mail(string to)
@@ -55,7 +62,6 @@ public class SMTPMailTests : IClassFixture<SmtpServerFixture>
         SMTPMail mail = new SMTPMail();
         mail.SMTPServer = "127.0.0.1";
         mail.SMTPPort = _server.Port;
-        mail.SendAsync = false;
         mail.MailFrom = "plant@sytarex.example";
         mail.MailTo = to;
         mail.MailSubject = "Pump report";
@@ -68,7 +74,7 @@ public class SMTPMailTests : IClassFixture<SmtpServerFixture>
     {
         Assert.True(Mail("operator@sytarex.example").Send());
 
-        string message = Assert.Single(_server.TakeMessages());
+        string message = Assert.Single(_server.TakeMessages(1));
         Assert.Contains("plant@sytarex.example", message.Split('\n').First(l => l.StartsWith("From:")));
         Assert.Contains("To: operator@sytarex.example", message);
         Assert.Contains("Subject: Pump report", message);
@@ -86,11 +92,8 @@ public class SMTPMailTests : IClassFixture<SmtpServerFixture>
         Assert.True(Mail("").Send(new[] { "a@sytarex.example", "b@sytarex.example" }));
         Assert.True(Mail("").Send(table));
 
-        string[] messages = _server.TakeMessages();
-        Assert.Equal(3, messages.Length);
-        Assert.Contains("X-RcptTo: a@sytarex.example", messages[0]);
-        Assert.Contains("X-RcptTo: b@sytarex.example", messages[1]);
-        Assert.Contains("X-RcptTo: c@sytarex.example", messages[2]);
+        string[] recipients = _server.TakeMessages(3).Select(m => m.Split('\n').First(l => l.StartsWith("X-RcptTo:")).Trim()).OrderBy(r => r).ToArray();
+        Assert.Equal(new[] { "X-RcptTo: a@sytarex.example", "X-RcptTo: b@sytarex.example", "X-RcptTo: c@sytarex.example" }, recipients);
     }
 
     [Fact]
@@ -102,7 +105,7 @@ public class SMTPMailTests : IClassFixture<SmtpServerFixture>
 
         Assert.True(mail.Send());
 
-        string message = Assert.Single(_server.TakeMessages());
+        string message = Assert.Single(_server.TakeMessages(1));
         Assert.Contains("text/html", message);
         Assert.Contains("<b>All pumps running.</b>", message);
     }
@@ -113,7 +116,7 @@ public class SMTPMailTests : IClassFixture<SmtpServerFixture>
         Assert.False(Mail("").Send());
         Assert.False(Mail("x@sytarex.example").Send("", "Subject", "Message"));
 
-        Assert.Empty(_server.TakeMessages());
+        Assert.Empty(_server.TakeMessages(0));
     }
 
     [Fact]
@@ -121,6 +124,7 @@ public class SMTPMailTests : IClassFixture<SmtpServerFixture>
     {
         SMTPMail mail = Mail("operator@sytarex.example");
         mail.SMTPPort = StandIns.FreePort();
+        mail.SendAsync = false;
 
         Assert.ThrowsAny<Exception>(() => mail.Send());
     }

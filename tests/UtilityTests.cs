@@ -269,6 +269,19 @@ public class XmlTests
     }
 
     [Fact]
+    public void FindNodePassesOverNodesThatAreNotElements()
+    {
+        XmlDocument document = new XmlDocument();
+        document.LoadXml("<?xml version=\"1.0\"?><Settings><!-- pumps --><Pump /></Settings>");
+
+        XmlElement settings = sytarexXML.FindNode(document, "settings");
+
+        Assert.Same(document.DocumentElement, settings);
+        Assert.Same(settings.LastChild, sytarexXML.FindNode(settings, "pump"));
+        Assert.Null(sytarexXML.FindNode(settings, "valve"));
+    }
+
+    [Fact]
     public void ObjectFieldsAndPropertiesSaveAndLoad()
     {
         Settings saved = new Settings { Visible = true, Count = 3, Scale = 0.75, Colour = Color.FromArgb(1, 2, 3), Location = new Point(5, 6), Title = "Main", Size = new Size(7, 8) };
@@ -373,6 +386,7 @@ public class FilesAndStringsTests
         Utility.ExportResoruceBinary(new byte[] { 1, 2, 3 }, file);
 
         Assert.EndsWith(@"\", folder);
+        Assert.Equal(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath) + Path.DirectorySeparatorChar, Utility.ApplicationPath);
         Assert.True(Directory.Exists(folder));
         Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(file));
         File.Delete(file);

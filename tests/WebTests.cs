@@ -71,11 +71,11 @@ public class WebTests : IClassFixture<TranslatePageFixture>
     }
 
     [Fact]
-    public void AllTagsIncludeChildrenAndComments()
+    public void AllTagsIncludeDoctypeChildrenAndComments()
     {
-        string[] tags = new sytarexWeb().GetAllTags("<p>a<b>b</b></p><!-- c --><br>");
+        string[] tags = new sytarexWeb().GetAllTags("<!DOCTYPE html>\n<p>a<b>b</b></p><!-- c --><br>");
 
-        Assert.Equal(new[] { "<p>a<b>b</b></p>", "<b>b</b>", "<!-- c -->", "<br>" }, tags);
+        Assert.Equal(new[] { "<!DOCTYPE html>", "<p>a<b>b</b></p>", "<b>b</b>", "<!-- c -->", "<br>" }, tags);
     }
 
     [Fact]

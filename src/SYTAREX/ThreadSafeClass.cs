@@ -32,7 +32,7 @@ namespace SYTAREX
                         // thread-safety with the subscriber
                         if (i != null && i.InvokeRequired)
                         {
-                            i.Invoke(Event, new object[] { this, Args });
+                            i.Invoke(handler, new object[] { this, Args });
                         }
                         else
                         {
@@ -71,7 +71,7 @@ namespace SYTAREX
                         // thread-safety with the subscriber
                         if (i != null && i.InvokeRequired)
                         {
-                            i.Invoke(Event, new object[] { this });
+                            i.Invoke(handler, new object[] { this });
                         }
                         else
                         {
