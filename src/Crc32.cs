@@ -38,6 +38,7 @@ namespace SYTAREX.Services
             catch (Exception e)
             {
                 Console.WriteLine(e.ToString());
+                throw;
             }
 
             // recoloca a posicao anterior no arquivo

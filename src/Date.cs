@@ -185,7 +185,7 @@ public struct Date
 
     public string ToString(System.IFormatProvider Format)
     {
-        return DateTime.ToString();
+        return DateTime.ToString(Format);
     }
 
     public string ToString()
@@ -201,7 +201,7 @@ public struct Date
     { return DateTime.ToString("yyyy.MM.dd"); }
 
     public string ToSQLString()
-    { return DateTime.ToString("M/d/yyyy"); }
+    { return DateTime.ToString("M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture); }
 
 
 

@@ -63,12 +63,12 @@ namespace SYTAREX.Services
             Send(null, msg);
             IWReceive();
 
-            while (_recExecuteResponse == null)
+            while (_recExecuteResponse == null && IsConnected())
             {
                 Wait();
             }
 
-            if (_recExecuteResponse.Contains(","))
+            if (_recExecuteResponse != null && _recExecuteResponse.Contains(","))
             {
                 _recExecuteResponse = _recExecuteResponse.Substring(_recExecuteResponse.IndexOf(",") + 1).Trim();
             }
@@ -81,7 +81,7 @@ namespace SYTAREX.Services
             _isSendComplete = false;
             Send(IWSetVariablesComplete, msg);
 
-            while (!_isSendComplete)
+            while (!_isSendComplete && IsConnected())
             {
                 Wait();
             }
@@ -173,7 +173,7 @@ namespace SYTAREX.Services
             Wait();
             IWReceive();
 
-            while (_recVariables == null)
+            while (_recVariables == null && IsConnected())
             {
                 Wait();
             }
@@ -189,11 +189,13 @@ namespace SYTAREX.Services
             Wait();
             IWReceive();
 
-            while (_recVariables == null)
+            while (_recVariables == null && IsConnected())
             {
                 Wait();
             }
 
+            if (_recVariables == null)
+                return "";
             foreach (string responseValue in _recVariables.Values)
             {
                 return responseValue;
@@ -215,7 +217,7 @@ namespace SYTAREX.Services
                     try
                     {
                         if (target != null && target.InvokeRequired)
-                            target.Invoke(Event, new object[] { Variables });
+                            target.Invoke(a, new object[] { Variables });
                         else
                             a(Variables);
                     }
@@ -233,7 +235,7 @@ namespace SYTAREX.Services
             Wait();
             IWReceive();
 
-            while (_recTable == null)
+            while (_recTable == null && IsConnected())
             {
                 Wait();
             }
@@ -264,7 +266,7 @@ namespace SYTAREX.Services
                     try
                     {
                         if (target != null && target.InvokeRequired)
-                            target.Invoke(Event, new object[] { dt });
+                            target.Invoke(a, new object[] { dt });
                         else
                             a(dt);
                     }
@@ -296,6 +298,8 @@ namespace SYTAREX.Services
                     var variables = new IWDictionary(new string[0]);
                     foreach (string item in data.Split(','))
                     {
+                        if (!item.Contains("="))
+                            continue;
                         string name = item.Substring(0, item.IndexOf("=")).Trim();
                         string value = item.Substring(item.IndexOf("=") + 1).Trim();
                         variables.Add(name, value);
@@ -334,6 +338,7 @@ namespace SYTAREX.Services
                     _waitHandle.Set();
                     IWReceive();
                     SafeRaiseMessageReceived(IWMessageReceived, header);
+                    return;
                 }
             }
 
@@ -352,7 +357,7 @@ namespace SYTAREX.Services
                     try
                     {
                         if (target != null && target.InvokeRequired)
-                            target.Invoke(Event, new object[] { Message });
+                            target.Invoke(a, new object[] { Message });
                         else
                             a(Message);
                     }
@@ -380,7 +385,7 @@ namespace SYTAREX.Services
             }
 
             //Now see if it conforms to the standard {Command Data}
-            if (Message[0] == '{' && Message[Message.Length - 1] == '}')
+            if (Message.Length > 0 && Message[0] == '{' && Message[Message.Length - 1] == '}')
             {
                 Message = Message.Substring(1, Message.Length - 2);
 

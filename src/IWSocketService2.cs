@@ -218,7 +218,7 @@ namespace SYTAREX.Services
 
         public string IWExecuteASync(string Command)
         {
-            string request = string.Format("{{Execute /nr {0}}}", Command);
+            string request = string.Format("{{Execute /nr, {0}}}", Command);
             SendAsync(request);
             return "";
         }
@@ -296,7 +296,7 @@ namespace SYTAREX.Services
 
             Send(request);
 
-            while (_recVariables == null)
+            while (_recVariables == null && IsConnected())
                 Wait();
             
             return _recVariables;
@@ -311,9 +311,11 @@ namespace SYTAREX.Services
 
             Send(request);
 
-            while (_recVariables == null)
+            while (_recVariables == null && IsConnected())
                 Wait();
 
+            if (_recVariables == null)
+                return "";
             foreach (string value in _recVariables.Values)
                 return value;
             
@@ -335,7 +337,7 @@ namespace SYTAREX.Services
                     {
                         if (objTarget != null && objTarget.InvokeRequired)
                         {
-                            objTarget.Invoke(Event, new object[] { Variables });
+                            objTarget.Invoke(tempDelegate, new object[] { Variables });
                         }
                         else
                         {
@@ -362,7 +364,7 @@ namespace SYTAREX.Services
 
             Send(request);
 
-            while (_recTable == null)
+            while (_recTable == null && IsConnected())
                 Wait();
 
             return _recTable;
@@ -390,7 +392,7 @@ namespace SYTAREX.Services
                     {
                         if (objTarget != null && objTarget.InvokeRequired)
                         {
-                            objTarget.Invoke(Event, new object[] { dt });
+                            objTarget.Invoke(tempDelegate, new object[] { dt });
                         }
                         else
                         {
@@ -436,6 +438,8 @@ namespace SYTAREX.Services
                 foreach (string Item in Items)
                 {
                     Pos = Item.IndexOf("=");
+                    if (Pos < 0)
+                        continue;
                     Key = Item.Substring(0, Pos).Trim();
                     Value = Item.Substring(Pos + 1).Trim();
                     variables.Add(Key, Value);
@@ -470,6 +474,7 @@ namespace SYTAREX.Services
                         _recTable = ParseIWXMLTable(Data);
                         if (_recTable == null)
                         {
+                            _strLastCommand = "xmltable";
                             _strLastMessage = Data;
                         }
                         else
@@ -537,7 +542,7 @@ namespace SYTAREX.Services
                     {
                         if (objTarget != null && objTarget.InvokeRequired)
                         {
-                            objTarget.Invoke(Event, new object[] { Message });
+                            objTarget.Invoke(tempDelegate, new object[] { Message });
                         }
                         else
                         {
@@ -573,7 +578,7 @@ namespace SYTAREX.Services
                 return true;
             }
 
-            if (Message[0] == '{' && Message[Message.Length - 1] == '}')
+            if (Message.Length > 0 && Message[0] == '{' && Message[Message.Length - 1] == '}')
             {
                 Message = Message.Substring(1, Message.Length - 2);
 

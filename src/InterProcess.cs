@@ -77,18 +77,22 @@ namespace SYTAREX.Services
         /// </summary>
         public static bool SendNetPipeMessage(string query, string server, string database, string host = "localhost")
         {
+            ChannelFactory<INetPipeMessage> factory1 = null;
             try
             {
                 // use pipe binding to send a message to the server
                 string uri = InterProcess.NetPipeUri(server, database, host);
-                var factory1 = new ChannelFactory<INetPipeMessage>(
+                factory1 = new ChannelFactory<INetPipeMessage>(
                     new NetNamedPipeBinding(),
                     new EndpointAddress(uri));
                 INetPipeMessage channel1 = factory1.CreateChannel();
                 channel1.SendMessage(query);
+                factory1.Close();
             }
             catch
             {
+                if (factory1 != null)
+                    factory1.Abort();
                 return false;
             }
 

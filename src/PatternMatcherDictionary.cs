@@ -63,6 +63,7 @@ namespace SYTAREX.Services
         private void BuildKeyValuePairs()
         {
             if (string.IsNullOrEmpty(_pattern) || string.IsNullOrEmpty(_input)) return;
+            Clear();
 
             var keyList = new List<string>();
             const string firstPartPattern = "(\\{.+?})";
@@ -102,7 +103,7 @@ namespace SYTAREX.Services
                 }
                 else
                 {
-                    secondPartPattern += valuesName;
+                    secondPartPattern += Regex.Escape(valuesName);
                 }
             }
 

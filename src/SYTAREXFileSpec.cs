@@ -16,11 +16,11 @@ namespace SYTAREX.Services
             string fileSpec;
             int count = 2;
             sytarexFileSpec origFileSpec = new sytarexFileSpec(FileSpec);
-            fileSpec = string.Format(@"{0}{1} {2}.{3}", origFileSpec.Path, origFileSpec.Name, count, origFileSpec.Extn);
+            fileSpec = string.Format(@"{0}{1} {2}{3}", origFileSpec.Path, origFileSpec.Name, count, origFileSpec.Extn.Length > 0 ? "." + origFileSpec.Extn : "");
             while(File.Exists(fileSpec))
             {
                 count += 1;
-                fileSpec = string.Format(@"{0}{1} {2}.{3}", origFileSpec.Path, origFileSpec.Name, count, origFileSpec.Extn);
+                fileSpec = string.Format(@"{0}{1} {2}{3}", origFileSpec.Path, origFileSpec.Name, count, origFileSpec.Extn.Length > 0 ? "." + origFileSpec.Extn : "");
             }
             return fileSpec;
         }
@@ -117,7 +117,7 @@ namespace SYTAREX.Services
         public static string ExtractFullName(string FileSpec)
         {
             sytarexFileSpec fileSpec = new sytarexFileSpec(FileSpec);
-            return fileSpec.Name + "." + fileSpec.Extn;
+            return fileSpec.FullName;
         }
 
         public static string ExtractExtn(string FileSpec)

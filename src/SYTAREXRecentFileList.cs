@@ -77,10 +77,9 @@ namespace SYTAREX.Services
             List<string> recentFiles = LoadRecentFileList();
             List<string> newFileList = new List<string>();
             newFileList.Add(FileName);
-            int count = 0;
             foreach (string fullFileName in recentFiles)
             {
-                if (count++ > NumRecentFiles)
+                if (newFileList.Count >= NumRecentFiles)
                     break;
                 if (!StringInList(newFileList, fullFileName))
                     newFileList.Add(fullFileName);

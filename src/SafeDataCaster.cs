@@ -371,7 +371,13 @@ namespace SYTAREX.Services
                 ==
                 true)
             {
-                return DateFromValue(ToInt(Value));
+                try
+                {
+                    return DateFromValue(ToInt(Value));
+                }
+                catch
+                {
+                }
             }
             return
                 DateTime.MinValue;

@@ -187,11 +187,18 @@ namespace SYTAREX
         #region /*--private void SendCallback(IAsyncResult ar)*/
         private void SendCallback(IAsyncResult ar)
         {
-            int bytesSent = this._SelectedSocket.EndSend(ar);
-            Debug.WriteLine("\t" + this.Name + ": Sent " + bytesSent + " bytes");
+            try
+            {
+                int bytesSent = this._SelectedSocket.EndSend(ar);
+                Debug.WriteLine("\t" + this.Name + ": Sent " + bytesSent + " bytes");
 
-            if (ar.AsyncState != null)
-                ((DataSentCallback)ar.AsyncState)();
+                if (ar.AsyncState != null)
+                    ((DataSentCallback)ar.AsyncState)();
+            }
+            catch (Exception eInner)
+            {
+                Debug.WriteLine(this.Name + ": " + eInner.Message);
+            }
 
             this.SignalSendHandle();
         }
@@ -202,7 +209,15 @@ namespace SYTAREX
             _LastMessageReceived = DateTime.Now;
 
             Debug.WriteLine("\t" + this.Name + ": Receiving...");
-            int bytesRead = this._SelectedSocket.EndReceive(ar);
+            int bytesRead = 0;
+            try
+            {
+                bytesRead = this._SelectedSocket.EndReceive(ar);
+            }
+            catch (Exception eInner)
+            {
+                Debug.WriteLine(this.Name + ": " + eInner.Message);
+            }
 
             if (bytesRead > 0)
             {
@@ -217,6 +232,8 @@ namespace SYTAREX
                 if (ar.AsyncState != null)
                     ((DataReceivedCallback)ar.AsyncState)();
             }
+            else
+                this.Disconnect();
 
             this.SignalReadHandle();
         }
@@ -314,7 +331,16 @@ namespace SYTAREX
         private void AcceptCallback(IAsyncResult ar)
         {
             Socket listener = (Socket)ar.AsyncState;
-            Socket socket = listener.EndAccept(ar);
+            Socket socket;
+            try
+            {
+                socket = listener.EndAccept(ar);
+            }
+            catch (Exception eInner)
+            {
+                Debug.WriteLine(this.Name + ": " + eInner.Message);
+                return;
+            }
             this.Connect(socket);
         }
         #endregion
@@ -330,7 +356,15 @@ namespace SYTAREX
         private void ConnectCallback(IAsyncResult ar)
         {
             Socket socket = (Socket)ar.AsyncState;
-            socket.EndConnect(ar);
+            try
+            {
+                socket.EndConnect(ar);
+            }
+            catch (Exception eInner)
+            {
+                Debug.WriteLine(this.Name + ": " + eInner.Message);
+                return;
+            }
             this.Connect(socket);
         }
         #endregion

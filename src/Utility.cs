@@ -90,6 +90,8 @@ namespace SYTAREX.Services
 				oKey.SetValue(@"TileWallpaper", 1.ToString());
 			}
 
+			oKey.Close();
+
 			SystemParametersInfo(SPI_SETDESKWALLPAPER, 0, FileSpec, SPIF_UPDATEINIFILE | SPIF_SENDWININICHANGE);
 		}
 		#endregion

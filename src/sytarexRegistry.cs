@@ -229,6 +229,7 @@ namespace SYTAREX.Services
                 key.SetValue(
                     Name,
                     Value);
+                key.Close();
             }
             catch (Exception)
             {

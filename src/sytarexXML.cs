@@ -638,7 +638,7 @@ namespace SYTAREX.Services
             try
             {
                 MemoryStream ms = new MemoryStream(Convert.FromBase64String(base64));
-                Bitmap Result = (Bitmap)Bitmap.FromStream(ms);
+                Bitmap Result = new Bitmap(Bitmap.FromStream(ms));
                 ms.Close();
                 return Result;
             }

@@ -373,10 +373,10 @@ public class DesktopTests
     {
         string log = Path.Combine(Path.GetTempPath(), "user32.dll.log");
         File.Delete(log);
-        using (RegistryKey desktop = Registry.CurrentUser.CreateSubKey(@"Control Panel\Desktop"))
+        Registry.CurrentUser.CreateSubKey(@"Control Panel\Desktop").Close();
+        Utility.SetWallpaper("/usr/share/backgrounds/plant.bmp", style);
+        using (RegistryKey desktop = Registry.CurrentUser.OpenSubKey(@"Control Panel\Desktop"))
         {
-            Utility.SetWallpaper("/usr/share/backgrounds/plant.bmp", style);
-
             Assert.Equal(wallpaperStyle, desktop.GetValue("WallpaperStyle"));
             Assert.Equal(tile, desktop.GetValue("TileWallpaper"));
         }

@@ -1,6 +1,10 @@
+using System;
 using System.Collections.Generic;
 using System.Data;
+using System.IO;
+using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using SYTAREX.Services;
 using Xunit;
 
@@ -12,6 +16,16 @@ public class IWSocketServiceTests
         IWSocketService service = new IWSocketService();
         Assert.True(service.Connect());
         return service;
+    }
+
+    /// <summary>
+    /// Runs a call that waits for the host, failing the test if it does not return in time.
+    /// </summary>
+    internal static T Within<T>(Func<T> call)
+    {
+        Task<T> task = Task.Run(call);
+        Assert.True(task.Wait(20000), "the call did not return");
+        return task.Result;
     }
 
     internal static void AssertPumps(DataTable table)
@@ -31,6 +45,7 @@ public class IWSocketServiceTests
         IWDictionary first = service.IWGetVariables("a", "b");
         service.IWSetVariablesASync("a", "3");
         IWDictionary second = service.IWGetVariables("a", "b");
+        Assert.Empty(Within(() => service.IWGetVariables()));
         service.Disconnect();
 
         Assert.Equal("1", first["a"]);
@@ -119,6 +134,7 @@ public class IWSocketService2Tests
         service.IWSetVariables("x", "11");
         IWDictionary second = service.IWGetVariables("x", "y");
         Assert.Equal("20", service.IWGetVariable("y"));
+        Assert.Empty(IWSocketServiceTests.Within(() => service.IWGetVariables()));
         service.Disconnect();
 
         Assert.Equal("10", first["x"]);
@@ -202,6 +218,63 @@ public class IWMessageTests
         form.Stop();
 
         Assert.Equal(new[] { "form on its thread", "plain" }, form.Calls);
+    }
+
+    class IWRaiser : IWSocketService
+    {
+        public void Raise(IWGetVariblesReceivedDelegate variables, IWGetTableReceivedDelegate table, IWMessageReceivedDelegate message)
+        {
+            SafeRaiseIWGetVariblesReceived(variables, null);
+            SafeRaiseIWGetTableReceived(table, null);
+            SafeRaiseMessageReceived(message, null);
+        }
+    }
+
+    [Fact]
+    public void IWSocketServiceRaisesRunAFormSubscriberOnItsThreadAndEveryOtherOnce()
+    {
+        ThreadSafeClassTests.SubscriberForm form = ThreadSafeClassTests.SubscriberForm.Start();
+        IWSocketService.IWGetVariblesReceivedDelegate variables = form.OnSimple;
+        IWSocketService.IWGetTableReceivedDelegate table = form.OnSimple;
+        IWSocketService.IWMessageReceivedDelegate message = form.OnSimple;
+        variables += delegate { form.Calls.Add("plain"); };
+        table += delegate { form.Calls.Add("plain"); };
+        message += delegate { form.Calls.Add("plain"); };
+
+        new IWRaiser().Raise(variables, table, message);
+        form.Stop();
+
+        Assert.Equal(Enumerable.Repeat(new[] { "form on its thread", "plain" }, 3).SelectMany(c => c), form.Calls);
+    }
+
+    [Fact]
+    public void SyncGetsReturnWhenNoHostListens()
+    {
+        Assert.Null(IWSocketServiceTests.Within(() => new IWSocketService2().IWGetVariables("a")));
+        Assert.Equal("", IWSocketServiceTests.Within(() => new IWSocketService().IWGetVariable("a")));
+    }
+
+    [Fact]
+    public void IWSocketService2GetsATableThatArrivesInSeveralPieces()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "iwtables");
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, "Big.xml"), "<Table Name=\"Big\"><Property Name=\"N\" Style=\"2\">"
+            + string.Concat(Enumerable.Range(1, 20000).Select(i => "<Item>" + i + "</Item>")) + "</Property></Table>");
+        System.Diagnostics.Process host = StandIns.Start("python3", "stubs/iwhost/iwhost.py " + folder, 750);
+        try
+        {
+            IWSocketService2 service = new IWSocketService2();
+            DataTable table = IWSocketServiceTests.Within(() => service.IWGetTable("Big"));
+            service.Disconnect();
+
+            Assert.Equal(20000, table.Rows.Count);
+            Assert.Equal("20000", table.Rows[19999]["N"]);
+        }
+        finally
+        {
+            StandIns.Stop(host);
+        }
     }
 
     static readonly List<IWVariable> Variables = new List<IWVariable> { new IWVariable("a", "1"), new IWVariable("b", "2") };

@@ -1,4 +1,5 @@
 using System;
+using System.Net.Sockets;
 using System.Threading;
 using SYTAREX;
 using Xunit;
@@ -51,5 +52,31 @@ public class SocketServiceTests
 
         Assert.False(called);
         Assert.False(client.IsConnected);
+    }
+
+    [Fact]
+    public void APeerThatClosesOrResetsDisconnectsTheServer()
+    {
+        foreach (bool reset in new[] { false, true })
+        {
+            int port = StandIns.FreePort();
+            ServerService server = new ServerService("127.0.0.1", port);
+            ManualResetEvent connected = new ManualResetEvent(false);
+            ManualResetEvent disconnected = new ManualResetEvent(false);
+            server.Connected += delegate { connected.Set(); };
+            server.Disconnected += delegate { disconnected.Set(); };
+            server.Open(false);
+            TcpClient peer = new TcpClient("127.0.0.1", port);
+            Assert.True(connected.WaitOne(5000));
+
+            server.Receive(null);
+            if (reset)
+                peer.LingerState = new LingerOption(true, 0);
+            peer.Close();
+
+            Assert.True(disconnected.WaitOne(5000));
+            Assert.False(server.IsConnected);
+            server.Close();
+        }
     }
 }

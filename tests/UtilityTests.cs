@@ -41,6 +41,22 @@ public class Crc32Tests
     {
         Assert.Throws<Exception>(() => new crc32().CRC(new MemoryStream(new byte[4]), 2, 3));
     }
+
+    class UnreadableStream : MemoryStream
+    {
+        public UnreadableStream() : base(new byte[16]) { }
+
+        public override int Read(byte[] buffer, int offset, int count)
+        {
+            throw new IOException("unreadable");
+        }
+    }
+
+    [Fact]
+    public void AReadErrorThrowsInsteadOfGivingAChecksum()
+    {
+        Assert.Throws<IOException>(() => new crc32().CRC(new UnreadableStream()));
+    }
 }
 
 public class DateTests
@@ -77,6 +93,21 @@ public class DateTests
         Assert.True((Date)new DateTime(2026, 12, 18, 15, 30, 0) == Friday);
         Assert.Equal("February", Date.MonthString(2));
         Assert.Equal("", Date.MonthString(13));
+    }
+
+    [Fact]
+    public void SqlStringKeepsItsSlashesInEveryCulture()
+    {
+        CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Assert.Equal("12/18/2026", Friday.ToSQLString());
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = culture;
+        }
     }
 }
 
@@ -119,6 +150,8 @@ public class SafeDataCasterTests
 
         Assert.Equal(new DateTime(2026, 12, 18), SafeDataCaster.ToDateTime(20261218));
         Assert.Equal(DateTime.MinValue, SafeDataCaster.ToDateTime("2026-12-18"));
+        Assert.Equal(DateTime.MinValue, SafeDataCaster.ToDateTime(0));
+        Assert.Equal(DateTime.MinValue, SafeDataCaster.ToDateTime(20260000));
         Assert.True(SafeDataCaster.ToDate(20261218) == new Date(2026, 12, 18));
     }
 
@@ -181,6 +214,9 @@ public class CollectionTypesTests
 
         values.Input = "P2: 7 l/s at noon";
         Assert.Equal("P2", values["pump"]);
+
+        values = new PatternMatcherDictionary("{file}.{extn} ({size})", "report1.txt (12 KB)");
+        Assert.Equal(new[] { "report1", "txt", "12 KB" }, new[] { values["file"], values["extn"], values["size"] });
     }
 }
 
