@@ -16,11 +16,12 @@ namespace SYTAREX.Services
             string fileSpec;
             int count = 2;
             sytarexFileSpec origFileSpec = new sytarexFileSpec(FileSpec);
-            fileSpec = string.Format(@"{0}{1} {2}{3}", origFileSpec.Path, origFileSpec.Name, count, origFileSpec.Extn.Length > 0 ? "." + origFileSpec.Extn : "");
+            string extn = origFileSpec.Extn.Length > 0 ? "." + origFileSpec.Extn : "";
+            fileSpec = string.Format(@"{0}{1} {2}{3}", origFileSpec.Path, origFileSpec.Name, count, extn);
             while(File.Exists(fileSpec))
             {
                 count += 1;
-                fileSpec = string.Format(@"{0}{1} {2}{3}", origFileSpec.Path, origFileSpec.Name, count, origFileSpec.Extn.Length > 0 ? "." + origFileSpec.Extn : "");
+                fileSpec = string.Format(@"{0}{1} {2}{3}", origFileSpec.Path, origFileSpec.Name, count, extn);
             }
             return fileSpec;
         }
