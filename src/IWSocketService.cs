@@ -415,34 +415,34 @@ namespace SYTAREX.Services
                 xml.XmlResolver = null;
                 xml.LoadXml(Data.Trim());
 
-                Dictionary<string, List<string>> d = new Dictionary<string, List<string>>();
+                Dictionary<string, List<string>> properties = new Dictionary<string, List<string>>();
 
                 foreach (XmlNode node in xml.SelectNodes("//Property[@Style='2']"))
                 {
                     if (node is XmlElement)
                     {
-                        XmlElement xe = (XmlElement)node;
+                        XmlElement element = (XmlElement)node;
 
-                        dt.Columns.Add(xe.GetAttribute("Name"));
-                        List<string> dl = new List<string>();
+                        dt.Columns.Add(element.GetAttribute("Name"));
+                        List<string> values = new List<string>();
 
-                        foreach (XmlElement xe_temp in node.ChildNodes)
-                            dl.Add(xe_temp.InnerText);
+                        foreach (XmlElement child in node.ChildNodes)
+                            values.Add(child.InnerText);
 
-                        d.Add(xe.GetAttribute("Name"), dl);
+                        properties.Add(element.GetAttribute("Name"), values);
                     }
 
                 }
 
-                int count = d[dt.Columns[0].ColumnName].Count;
+                int count = properties[dt.Columns[0].ColumnName].Count;
 
-                for (int col = 0; col < count; col++)
+                for (int row = 0; row < count; row++)
                 {
                     DataRow dr = dt.NewRow();
 
-                    foreach (string s in d.Keys)
+                    foreach (string s in properties.Keys)
                     {
-                        dr[s] = d[s][col];
+                        dr[s] = properties[s][row];
                     }
 
                     dt.Rows.Add(dr);

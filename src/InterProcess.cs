@@ -77,22 +77,22 @@ namespace SYTAREX.Services
         /// </summary>
         public static bool SendNetPipeMessage(string query, string server, string database, string host = "localhost")
         {
-            ChannelFactory<INetPipeMessage> factory1 = null;
+            ChannelFactory<INetPipeMessage> factory = null;
             try
             {
                 // use pipe binding to send a message to the server
                 string uri = InterProcess.NetPipeUri(server, database, host);
-                factory1 = new ChannelFactory<INetPipeMessage>(
+                factory = new ChannelFactory<INetPipeMessage>(
                     new NetNamedPipeBinding(),
                     new EndpointAddress(uri));
-                INetPipeMessage channel1 = factory1.CreateChannel();
-                channel1.SendMessage(query);
-                factory1.Close();
+                INetPipeMessage channel = factory.CreateChannel();
+                channel.SendMessage(query);
+                factory.Close();
             }
             catch
             {
-                if (factory1 != null)
-                    factory1.Abort();
+                if (factory != null)
+                    factory.Abort();
                 return false;
             }
 

@@ -16,12 +16,12 @@ namespace SYTAREX.Services
         {
             if (String.IsNullOrEmpty(aspectName)) return null;
 
-            var m_nestedProperties = new List<String>();
+            var nestedProperties = new List<String>();
 
             // turn 'Container.Property.Length' into [ 'Container', 'Property', 'Length' ]
-            m_nestedProperties = new List<string>(aspectName.Split('.'));
+            nestedProperties = new List<string>(aspectName.Split('.'));
 
-            foreach (var property in m_nestedProperties)
+            foreach (var property in nestedProperties)
             {
                 if (target == null) break;
 
@@ -63,19 +63,19 @@ namespace SYTAREX.Services
         {
             if (String.IsNullOrEmpty(aspectName)) return;
 
-            var m_nestedProperties = new List<string>();
+            var nestedProperties = new List<string>();
 
             // turn 'DataContext.Name' into [ 'DataContext', 'Name' ]
-            m_nestedProperties = new List<string>(aspectName.Split('.'));
+            nestedProperties = new List<string>(aspectName.Split('.'));
 
-            for (var i = 0; i < m_nestedProperties.Count - 1; i++)
+            for (var i = 0; i < nestedProperties.Count - 1; i++)
             {
                 if (target == null)
                     break;
 
                 try
                 {
-                    target = target.GetType().InvokeMember(m_nestedProperties[i],
+                    target = target.GetType().InvokeMember(nestedProperties[i],
                         BindingFlags.InvokeMethod | BindingFlags.GetProperty| BindingFlags.GetField
                                                   | BindingFlags.Instance| BindingFlags.Public | BindingFlags.NonPublic, null, target, null);
                 }
@@ -85,7 +85,7 @@ namespace SYTAREX.Services
                     {
                         target = target.GetType().InvokeMember("Item", BindingFlags.GetProperty | BindingFlags.Instance
                                                                        | BindingFlags.Public,
-                            null, target, new object[] { m_nestedProperties[i] });
+                            null, target, new object[] { nestedProperties[i] });
                     }
                     catch
                     {
@@ -97,7 +97,7 @@ namespace SYTAREX.Services
             if (target == null) return;
 
             // This should be the last property
-            var lastProperty = m_nestedProperties[m_nestedProperties.Count - 1];
+            var lastProperty = nestedProperties[nestedProperties.Count - 1];
 
             try
             {

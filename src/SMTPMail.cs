@@ -246,10 +246,10 @@ namespace SYTAREX.Services
         }
         public bool Send(string[] MailTo)
         {
-            foreach (String ertxt2 in MailTo)
+            foreach (String recipient in MailTo)
             {
                 MailMessage Message = this.InitMailMessage();
-                Message.To.Add(ertxt2);
+                Message.To.Add(recipient);
                 this.Send(Message);
             }
 

@@ -278,10 +278,10 @@ namespace SYTAREX.Services
                 return Default;
             }
 
-            var Value1 =
+            var ValueString =
                 Value.ToString().Trim();
 
-            if (Value1.Length ==
+            if (ValueString.Length ==
                 0)
             {
                 return Default;
@@ -289,12 +289,12 @@ namespace SYTAREX.Services
 
             try
             {
-                if (Value1[0] == '0')
+                if (ValueString[0] == '0')
                 {
                     return false;
                 }
 
-                if (Value1[0] == '1')
+                if (ValueString[0] == '1')
                 {
                     return true;
                 }
@@ -338,15 +338,15 @@ namespace SYTAREX.Services
             if (IsInt(Value)
                )
             {
-                var v1 =
+                var color =
                     ToInt(Value);
 
-                var v2 = (byte)v1;
-                var v3 = (byte)(v1 >> 8);
-                var v4 = (byte)(v1 >> 16);
+                var r = (byte)color;
+                var g = (byte)(color >> 8);
+                var b = (byte)(color >> 16);
 
                 return
-                    Color.FromArgb((int)v2, (int)v3, (int)v4);
+                    Color.FromArgb((int)r, (int)g, (int)b);
             }
 
             return

@@ -134,13 +134,13 @@ namespace SYTAREX.Services
                 string Html = DownloadURL(QueryURL);
                 // Takes the third div of the result page (index 2) as the one holding the
                 // translation; whether that holds depends on the page layout.
-                string[] res = GetTagsByName("div", Html);
+                string[] divs = GetTagsByName("div", Html);
                 // The closing tag must repeat the captured name through \k<tag>, and without
                 // Singleline no part may cross a line break; when nothing matches, the text group
                 // is empty and an empty string results.
-                System.Text.RegularExpressions.Regex test = new System.Text.RegularExpressions.Regex(@"<(?<tag>.*).*>(?<text>.*)</\k<tag>>");
-                var res2 = test.Match(res[2]);
-                return ISOtoASCII(res2.Groups["text"].Value);
+                System.Text.RegularExpressions.Regex textExpression = new System.Text.RegularExpressions.Regex(@"<(?<tag>.*).*>(?<text>.*)</\k<tag>>");
+                var textMatch = textExpression.Match(divs[2]);
+                return ISOtoASCII(textMatch.Groups["text"].Value);
             }
             catch { return ""; }
         }
@@ -304,8 +304,8 @@ namespace SYTAREX.Services
             string S = StripComments(Source);
             S = GetTagByName("Title", S);
 
-            string tempS = @"<[^>]*>";
-            S = System.Text.RegularExpressions.Regex.Replace(S, tempS, "");
+            string Pattern = @"<[^>]*>";
+            S = System.Text.RegularExpressions.Regex.Replace(S, Pattern, "");
             return S.Trim();
         }
 
@@ -329,12 +329,12 @@ namespace SYTAREX.Services
                 System.Text.RegularExpressions.RegexOptions.Singleline;
             string S = Body(Source);
             S = StripComments(S);
-            string tempS = GetExpressionForTagContents("SCRIPT");
-            S = System.Text.RegularExpressions.Regex.Replace(S, tempS, "", RO);
+            string Pattern = GetExpressionForTagContents("SCRIPT");
+            S = System.Text.RegularExpressions.Regex.Replace(S, Pattern, "", RO);
 
-            tempS = @"<[^>]*>";
+            Pattern = @"<[^>]*>";
             // Tags become a space rather than nothing, so "a<br>b" reads "a b" instead of "ab".
-            S = System.Text.RegularExpressions.Regex.Replace(S, tempS, " ", RO);
+            S = System.Text.RegularExpressions.Regex.Replace(S, Pattern, " ", RO);
             S = ISOtoASCII(S);
             // Runs after ISOtoASCII, so an "&amp;" produced by a table replacement still ends as
             // "&".
