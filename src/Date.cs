@@ -13,7 +13,7 @@ public struct Date
     { _value = value._value; }
 
     public static Date Today
-    { get { return (Date)System.DateTime.Now; } }
+    { get { return System.DateTime.Now; } }
 
     private System.DateTime DateTime
     {
@@ -41,10 +41,10 @@ public struct Date
     /// </summary>
     public Date FirstDayOfWeek(Date week)
     {
-        System.DateTime Result = (System.DateTime)week;
+        System.DateTime Result = week;
         while (Result.DayOfWeek != System.DayOfWeek.Monday)
         { Result = Result.AddDays(-1); }
-        return (Date)Result;
+        return Result;
     }
 
     /// <summary>
@@ -55,15 +55,15 @@ public struct Date
         System.DateTime Result = Date.DateFromValue(_value);
         while (Result.DayOfWeek != System.DayOfWeek.Monday)
         { Result = Result.AddDays(-1); }
-        return (Date)Result;
+        return Result;
     }
 
     public Date LastDayOfWeek(Date week)
     {
-        System.DateTime Result = (System.DateTime)week;
+        System.DateTime Result = week;
         while ((int)Result.DayOfWeek != 0)
         { Result = Result.AddDays(1); }
-        return (Date)Result;
+        return Result;
     }
 
     public Date LastDayOfWeek()
@@ -71,7 +71,7 @@ public struct Date
         System.DateTime Result = Date.DateFromValue(_value);
         while ((int)Result.DayOfWeek != 0)
         { Result = Result.AddDays(1); }
-        return (Date)Result;
+        return Result;
     }
 
     public int DiffDays(Date value)
@@ -91,8 +91,7 @@ public struct Date
 
     public System.TimeSpan Diff(Date value)
     {
-        System.TimeSpan Result = ((System.DateTime)value - this.DateTime);
-        return Result;
+        return (System.DateTime)value - this.DateTime;
     }
 
 
@@ -137,10 +136,10 @@ public struct Date
     { return Date.DateFromValue(Value); }
 
     public static implicit operator Date(int Value)
-    { return (Date)Date.DateFromValue(Value); }
+    { return Date.DateFromValue(Value); }
 
     public static implicit operator int(Date Value)
-    { return Date.DateToValue((System.DateTime)Value); }
+    { return Date.DateToValue(Value); }
 
     public static bool operator ==(Date left, Date right)
     { return (left._value == right._value); }
@@ -207,14 +206,14 @@ public struct Date
 
 
     public Date AddDays(int Days)
-    { return (Date)Date.DateFromValue(_value).AddDays(Days); }
+    { return Date.DateFromValue(_value).AddDays(Days); }
 
     public Date AddWeekDays(int WeekDays)
     {
         int I = 0;
         int increment = 1;
         if (WeekDays < 0) increment = -1;
-        Date Result = (Date)this._value;
+        Date Result = this._value;
         while (I != WeekDays)
         {
             Result = Result.AddDays(increment);
@@ -225,11 +224,11 @@ public struct Date
     }
 
     public Date AddMonths(int Months)
-    { return (Date)Date.DateFromValue(_value).AddMonths(Months); }
+    { return Date.DateFromValue(_value).AddMonths(Months); }
 
     public Date AddWeeks(int Weeks)
-    { return (Date)Date.DateFromValue(_value).Add(System.TimeSpan.FromDays(Weeks * 7)); }
+    { return Date.DateFromValue(_value).Add(System.TimeSpan.FromDays(Weeks * 7)); }
 
     public Date AddYears(int Years)
-    { return (Date)Date.DateFromValue(_value).AddYears(Years); }
+    { return Date.DateFromValue(_value).AddYears(Years); }
 }

@@ -16,10 +16,8 @@ namespace SYTAREX.Services
         {
             if (String.IsNullOrEmpty(aspectName)) return null;
 
-            var nestedProperties = new List<String>();
-
             // turn 'Container.Property.Length' into [ 'Container', 'Property', 'Length' ]
-            nestedProperties = new List<string>(aspectName.Split('.'));
+            var nestedProperties = new List<string>(aspectName.Split('.'));
 
             foreach (var property in nestedProperties)
             {
@@ -63,10 +61,8 @@ namespace SYTAREX.Services
         {
             if (String.IsNullOrEmpty(aspectName)) return;
 
-            var nestedProperties = new List<string>();
-
             // turn 'DataContext.Name' into [ 'DataContext', 'Name' ]
-            nestedProperties = new List<string>(aspectName.Split('.'));
+            var nestedProperties = new List<string>(aspectName.Split('.'));
 
             for (var i = 0; i < nestedProperties.Count - 1; i++)
             {

@@ -332,10 +332,7 @@ namespace SYTAREX.Services
         }
         protected bool Send(MailMessage Message)
         {
-            SmtpClient Client;
-            Client = InitSmtpClient();
-
-            return Send(Client, Message);
+            return Send(InitSmtpClient(), Message);
         }
         /// <summary>
         /// Sends the message with the given client, trying again when a mailbox is busy or unavailable

@@ -112,7 +112,7 @@ namespace SYTAREX.Services
 
             if (Value is short)
             {
-                return (long)((short)Value);
+                return (short)Value;
             }
 
             try
@@ -144,7 +144,7 @@ namespace SYTAREX.Services
             if (Value is short == true)
             {
                 return
-                    (int)((short)Value);
+                    (short)Value;
             }
             if (Value is int == true)
             {
@@ -346,7 +346,7 @@ namespace SYTAREX.Services
                 var b = (byte)(color >> 16);
 
                 return
-                    Color.FromArgb((int)r, (int)g, (int)b);
+                    Color.FromArgb(r, g, b);
             }
 
             return
@@ -355,7 +355,7 @@ namespace SYTAREX.Services
 
         public static Date ToDate(object Value)
         {
-            return (Date)ToDateTime(Value);
+            return ToDateTime(Value);
         }
 
         public static DateTime ToDateTime(
@@ -453,7 +453,7 @@ namespace SYTAREX.Services
             byte g = (byte)(color >> 8);
             byte b = (byte)(color >> 0);
             return
-                Color.FromArgb((int)a, (int)r, (int)g, (int)b);
+                Color.FromArgb(a, r, g, b);
         }
 
         public static Color
@@ -465,7 +465,7 @@ namespace SYTAREX.Services
             byte g = (byte)(color >> 8);
             byte b = (byte)(color >> 0);
             return
-                Color.FromArgb((int)r, (int)g, (int)b);
+                Color.FromArgb(r, g, b);
         }
 
     }

@@ -158,7 +158,6 @@ namespace SYTAREX.Services
 
             try
             {
-                SocketPacket theSockId = (SocketPacket)ar.AsyncState;
                 int iRx = _socket.EndSend(ar);
                 if( iRx > 0 && _sentCallback != null )
                 {

@@ -246,8 +246,7 @@ namespace SYTAREX.Services
             //take the byte passed in and encrypt it
             cs.Write(clearData, 0, clearData.Length);
             cs.Close(); //take the encrypted bytes in the memory stream and return them as a byte array
-            byte[] encryptedData = ms.ToArray();
-            return encryptedData;
+            return ms.ToArray();
         }
 
         //clearString:
@@ -321,8 +320,7 @@ namespace SYTAREX.Services
             cs.Write(cipherData, 0, cipherData.Length);
             cs.Close(); //take the decrypted bytes in the memory stream and return them as a byte array.
 
-            byte[] clearData = ms.ToArray();
-            return clearData;
+            return ms.ToArray();
         }
 
         //clearString:

@@ -198,8 +198,7 @@ namespace SYTAREX.Services
                     TagName = "!doctype";
                 else
                     TagName = "!";
-                string T = GetTagByName(TagName, Source.Substring(matchCollection[i].Index));
-                ar.Add(T);
+                ar.Add(GetTagByName(TagName, Source.Substring(matchCollection[i].Index)));
             }
             return (string[])ar.ToArray(typeof(String));
         }
