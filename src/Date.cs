@@ -61,7 +61,7 @@ public struct Date
     public Date LastDayOfWeek(Date week)
     {
         System.DateTime Result = week;
-        while ((int)Result.DayOfWeek != 0)
+        while (Result.DayOfWeek != System.DayOfWeek.Sunday)
         { Result = Result.AddDays(1); }
         return Result;
     }
@@ -69,7 +69,7 @@ public struct Date
     public Date LastDayOfWeek()
     {
         System.DateTime Result = Date.DateFromValue(_value);
-        while ((int)Result.DayOfWeek != 0)
+        while (Result.DayOfWeek != System.DayOfWeek.Sunday)
         { Result = Result.AddDays(1); }
         return Result;
     }
@@ -217,7 +217,7 @@ public struct Date
         while (I != WeekDays)
         {
             Result = Result.AddDays(increment);
-            if ((Result.DayOfWeek != System.DayOfWeek.Saturday) && ((int)Result.DayOfWeek != 0))
+            if ((Result.DayOfWeek != System.DayOfWeek.Saturday) && (Result.DayOfWeek != System.DayOfWeek.Sunday))
                 I += increment;
         }
         return Result;

@@ -146,16 +146,6 @@ namespace SYTAREX.Services
                 return
                     (short)Value;
             }
-            if (Value is int == true)
-            {
-                return
-                    (int)Value;
-            }
-            if (Value is long == true)
-            {
-                return
-                    (int)((long)Value);
-            }
             if (Value is long == true)
             {
                 return
@@ -192,8 +182,6 @@ namespace SYTAREX.Services
             return (
                 Value is int == true ||
                 Value is short == true ||
-                Value is int == true ||
-                Value is long == true ||
                 Value is long == true);
         }
 
@@ -203,8 +191,6 @@ namespace SYTAREX.Services
             return (
                 Value == typeof(int) ||
                 Value == typeof(short) ||
-                Value == typeof(int) ||
-                Value == typeof(long) ||
                 Value == typeof(long));
         }
 
@@ -216,8 +202,7 @@ namespace SYTAREX.Services
                 return 0;
             }
 
-            if (Value is double == true ||
-                Value is double == true)
+            if (Value is double == true)
             {
                 return
                     (double)Value;
@@ -246,8 +231,6 @@ namespace SYTAREX.Services
             bool Default = false)
         {
             if (
-                Value is bool ==
-                true ||
                 Value is bool ==
                 true)
             {

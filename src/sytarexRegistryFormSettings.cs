@@ -98,8 +98,6 @@ namespace SYTAREX.Services
                 theForm.FormBorderStyle ==
                 FormBorderStyle.Sizable ||
                 theForm.FormBorderStyle ==
-                FormBorderStyle.Sizable ||
-                theForm.FormBorderStyle ==
                 FormBorderStyle.SizableToolWindow)
             {
                 theForm.Width =
