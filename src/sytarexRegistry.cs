@@ -44,7 +44,7 @@ namespace SYTAREX.Services
             }
         }
 
-        #endregion Public context properties
+        #endregion Public functions and properties
 
         #region ApplicationRegitration
 

@@ -130,7 +130,7 @@ namespace SYTAREX.Services
                 theForm);
         }
 
-        #endregion Protected functions
+        #endregion Public functions
 
         #region Private functions
 

@@ -109,7 +109,7 @@ namespace SYTAREX
             this.Disconnect();
         }
         #endregion
-        #region /*--Send (public void Send(DataSentCallback callback, byte[] data))*/
+        #region /*--Send (public void Send(DataSentCallback callback, string StringData))*/
         //--------------------------------------
         public void Send(DataSentCallback callback, string StringData)
         {
