@@ -74,15 +74,14 @@ namespace SYTAREX.Services
             }
             set 
             {
-                string aFullName = value;
-                int index = aFullName.LastIndexOf('.');
+                int index = value.LastIndexOf('.');
                 if (index > -1)
                 {
-                    Name = aFullName.Substring(0, index);
-                    Extn = aFullName.Substring(index + 1);
+                    Name = value.Substring(0, index);
+                    Extn = value.Substring(index + 1);
                 }
                 else
-                    Name = aFullName;
+                    Name = value;
             }
         }
 
